@@ -79,10 +79,12 @@ public class GameTests {
     [Fact]
     public void BodyFollowsTheHeadsPath() {
         var s = Level(1);
-        Frames(100);
+        Frames(40);
+        Frames(30, 1);
         var tail = Game.Body()[0].transform;
-        Assert.InRange(s.transform.position.z - tail.position.z, 0.5f, 1.5f);
-        Assert.Equal(1f, tail.forward.z, 2);
+        var gap = s.transform.position - tail.position;
+        Assert.InRange(gap.magnitude, 0.5f, 1.5f);
+        Assert.Equal(gap.x / gap.magnitude, tail.forward.x, 1);
     }
 
     [Fact]
@@ -90,6 +92,7 @@ public class GameTests {
         var log = Sounds();
         var s = Level(1);
         s.speedSpawnIndex = s.slowSpawnIndex = s.speedSpawnIndex2 = 1;
+        s.slowSpawnIndex2 = 2;
         Frames(40);
         Assert.Equal(1, Parts);
         Assert.Contains("sound: yay", log.ToString());
@@ -97,6 +100,8 @@ public class GameTests {
         Assert.True(s.apples.transform.GetChild(1).gameObject.activeSelf);
         Assert.True(s.heart.activeSelf && s.speed.activeSelf && s.slow.activeSelf && s.speed2.activeSelf);
         Assert.False(s.slow2.activeSelf);
+        Frames(50);
+        Assert.True(s.slow2.activeSelf);
     }
 
     [Fact]
@@ -129,10 +134,10 @@ public class GameTests {
         Assert.Equal((1, 1, false), (s._health, Parts, s.losePanel.activeSelf));
         RunInto(s, 3, -2);
         Assert.Equal((true, 0.25f), (s.losePanel.activeSelf, Time.timeScale));
-        Assert.Contains("sound: boo", log.ToString());
         s = Level(1);
         RunInto(s, -3, 2);
         Assert.Equal((2, true), (s._health, s.losePanel.activeSelf));
+        Assert.Equal(4, log.ToString().Split("sound: boo").Length - 1);
     }
 
     [Fact]
