@@ -18,6 +18,7 @@ public struct Vector3 {
     public static Vector3 operator -(Vector3 a, Vector3 b) => a + b * -1;
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Math.Clamp(t, 0, 1);
+    public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
     public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 }
 
@@ -125,20 +126,32 @@ public class Component : Object {
 
 public class Transform : Component {
     public Vector3 position, forward = Vector3.forward;
+    Vector3 up = Vector3.up;
     List<Transform> children = new();
 
     public Transform GetChild(int index) => children[index];
     public void SetParent(Transform parent) => parent.children.Add(this);
 
-    // Turns about the upright axis only, as the scripts do: +y turns +z toward +x.
+    // About the object's own axes, y, then x, then z: +y turns +z toward +x.
     public void Rotate(Vector3 eulers) {
-        float r = eulers.y * MathF.PI / 180, c = MathF.Cos(r), s = MathF.Sin(r);
-        forward = new Vector3(forward.x * c + forward.z * s, forward.y, forward.z * c - forward.x * s);
+        Spin(up, eulers.y);
+        Spin(Vector3.Cross(up, forward), eulers.x);
+        Spin(forward, eulers.z);
+    }
+
+    void Spin(Vector3 axis, float degrees) {
+        float r = degrees * MathF.PI / 180, c = MathF.Cos(r), s = MathF.Sin(r);
+        Vector3 Turn(Vector3 v) => v * c + Vector3.Cross(axis, v) * s + axis * ((axis.x * v.x + axis.y * v.y + axis.z * v.z) * (1 - c));
+        forward = Turn(forward);
+        up = Turn(up);
     }
 
     public void LookAt(Vector3 worldPosition) {
         var d = worldPosition - position;
-        if (d.magnitude > 0) forward = d * (1 / d.magnitude);
+        if (d.magnitude == 0) return;
+        forward = d * (1 / d.magnitude);
+        var right = Vector3.Cross(Vector3.up, forward);
+        if (right.magnitude > 0) up = Vector3.Cross(forward, right * (1 / right.magnitude));
     }
 }
 
