@@ -92,7 +92,7 @@ public static class Game {
                 + string.Join(" ", menu.buttons.Select((b, i) => b.interactable ? $"{i + 1}" : "-"));
         }
         var t = snake.transform;
-        return $"level {scene}: head {t.position} facing {t.forward}, tail {Body().LastOrDefault()?.transform.position}, "
+        return $"level {scene}: head {t.position} facing {t.forward}, tail {Body().LastOrDefault()?.transform.position.ToString() ?? "-"}, "
             + $"health {snake.healthText.text}, target {snake.targetText.text}, speed {snake.MoveSpeed}, win {snake.WinPanel.activeSelf}, "
             + $"lose {snake.losePanel.activeSelf}, camera {cam.transform.position}, coin y {coin.transform.position.y:F2}";
     }
