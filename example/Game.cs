@@ -111,7 +111,7 @@ public static class Game {
             if (inMenu && w[0] == "play") menu.Play();
             else if (inMenu && w[0] == "back") menu.Back();
             else if (inMenu && w[0] == "quit") menu.Quit();
-            else if (inMenu && w[0] == "level" && n >= 1 && n <= 3) Click(n);
+            else if (inMenu && w[0] == "level" && n >= 1 && n <= menu.buttons.Length) Click(n);
             else if (!inMenu && w[0] == "restart") snake.RestartLevel();
             else if (!inMenu && w[0] == "menu") snake.ToMainMenu();
             else if (w[0] != "run" || n < 1) {
