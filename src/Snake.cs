@@ -34,7 +34,7 @@ public class Snake : MonoBehaviour {
     public GameObject speed2;
     public GameObject slow2;
     
-    private bool won;
+    private bool won, lost;
     private List<GameObject> BodyParts = new List<GameObject>();
     private List<Vector3> PositionsHistory = new List<Vector3>();
     private int index;
@@ -54,6 +54,9 @@ public class Snake : MonoBehaviour {
     /// updated head position.
     /// </summary>
     private void Update() {
+        if (lost) {
+            return;
+        }
         MoveSnake();
         SteerSnake();
         MoveBodyParts();
@@ -87,8 +90,7 @@ public class Snake : MonoBehaviour {
     void OnTriggerEnter(Collider other) {
         if (other.gameObject.CompareTag("apple")) {
             AudioSystem.Instance.PlayYAYYSound();
-            // Growth runs as a coroutine, so with several segments queued, BodyParts.Count in the
-            // win check below may not yet include them all.
+            // Growth runs as a coroutine; GrowSnake checks for the win again as each segment is added.
             StartCoroutine(GrowSnake(other.transform.position, 1)); // Start coroutine to grow the snake
 
             other.gameObject.SetActive(false);
@@ -149,9 +151,9 @@ public class Snake : MonoBehaviour {
     }
 
     public void Win() {
-        // Guards against a second win starting another scene load; Lose checks the same flag so a
-        // won round cannot be lost.
-        if (won) {
+        // Guards against a second win starting another scene load, or a win after a loss; Lose checks
+        // won so a won round cannot be lost.
+        if (won || lost) {
             return;
         }
 
@@ -201,6 +203,7 @@ public class Snake : MonoBehaviour {
         }
 
         Debug.Log("Game Over");
+        lost = true;
         losePanel.SetActive(true);
         Time.timeScale = 0.25f;
     }
@@ -252,12 +255,15 @@ public class Snake : MonoBehaviour {
         for (int i = 0; i < segmentsToAdd; i++) {
             GameObject body = Instantiate(BodyPrefab, applePos, Quaternion.identity);
             BodyParts.Add(body);
+            if (BodyParts.Count >= totalPoints) {
+                Win();
+            }
 
             // Waits one scaled second between segments.
             yield return new WaitForSeconds(1f);
             BoxCollider colliderComponent;
             // Enable the collider component after the delay
-            if (TryGetComponent<BoxCollider>(out colliderComponent)) {
+            if (body.TryGetComponent<BoxCollider>(out colliderComponent)) {
                 colliderComponent.enabled = true;
             }
         }

@@ -108,6 +108,7 @@ public class GameObject : Object {
     public bool CompareTag(string t) => tag == t;
     public void SetActive(bool value) => activeSelf = value;
     public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+    public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
 
     public T AddComponent<T>() where T : Component, new() {
         var c = new T { gameObject = this };
@@ -121,7 +122,6 @@ public class Component : Object {
     public Transform transform => gameObject.transform;
     internal override bool gone => gameObject.gone;
     public T GetComponent<T>() => gameObject.GetComponent<T>();
-    public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
 }
 
 public class Transform : Component {

@@ -29,9 +29,9 @@ public class GameTests {
         return log;
     }
 
-    // Puts the head 1.5 units short of a point, facing it, and lets it run on.
+    // Puts the head 1.2 units short of a point, facing it, and lets it run on.
     static void RunInto(Snake s, float x, float z) {
-        s.transform.position = new Vector3(x, 0, z - 1.5f);
+        s.transform.position = new Vector3(x, 0, z - 1.2f);
         Frames(20);
     }
 
@@ -107,6 +107,7 @@ public class GameTests {
     [Fact]
     public void PickupsChangeHealthSpeedAndLength() {
         var s = Level(1);
+        s.totalPoints = 3;
         s.apples.transform.GetChild(0).gameObject.SetActive(false);
         foreach (var p in new[] { s.heart, s.speed, s.slow }) p.SetActive(true);
         RunInto(s, 0, 6);
@@ -117,7 +118,7 @@ public class GameTests {
         Frames(60);
         Assert.Equal(2, Parts);
         Frames(60);
-        Assert.Equal(3, Parts);
+        Assert.Equal((3, true), (Parts, s.WinPanel.activeSelf));
     }
 
     [Fact]
@@ -137,6 +138,10 @@ public class GameTests {
         s = Level(1);
         RunInto(s, -3, 2);
         Assert.Equal((2, true), (s._health, s.losePanel.activeSelf));
+        s.totalPoints = 1;
+        RunInto(s, 0, 4);
+        Assert.False(s.WinPanel.activeSelf);
+        Assert.Equal(2.8f, s.transform.position.z, 3);
         Assert.Equal(4, log.ToString().Split("sound: boo").Length - 1);
     }
 
