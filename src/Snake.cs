@@ -221,7 +221,7 @@ public class Snake : MonoBehaviour {
         while (BodyParts.Count > newLength) {
             var lastBodyPart = BodyParts[BodyParts.Count - 1];
             BodyParts.Remove(lastBodyPart);
-            Destroy(lastBodyPart.gameObject);
+            Destroy(lastBodyPart);
         }
     }
 

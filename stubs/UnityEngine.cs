@@ -95,7 +95,6 @@ public class GameObject : Object {
     public string tag = "Untagged";
     public bool activeSelf { get; private set; } = true;
     public Transform transform { get; }
-    public GameObject gameObject => this;
     internal bool kept;
     internal List<Component> components = new();
 
