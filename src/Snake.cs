@@ -261,9 +261,8 @@ public class Snake : MonoBehaviour {
 
             // Waits one scaled second between segments.
             yield return new WaitForSeconds(1f);
-            BoxCollider colliderComponent;
             // Enable the collider component after the delay
-            if (body.TryGetComponent<BoxCollider>(out colliderComponent)) {
+            if (body.TryGetComponent(out BoxCollider colliderComponent)) {
                 colliderComponent.enabled = true;
             }
         }
